@@ -1,0 +1,13 @@
+using RestSharp;
+
+namespace SOLTETEC.LinkedIn.Repository.Interfaces
+{
+    /// <summary>
+    /// Log ids returned by LinkedInLog tie receiver logs to API calls.
+    /// </summary>
+    public interface ILogRepository
+    {
+        int LinkedInLog(IRestResponse response);
+        void DataRecieverLog(IRestResponse response, object data, int linkedInLogId);
+    }
+}
