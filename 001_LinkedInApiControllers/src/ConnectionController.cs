@@ -121,7 +121,7 @@ namespace LinkedIn.Api.Controllers
         public IActionResult Post([FromRoute] [Required] Guid connectionReference,
         [FromBody] [Required] Api.Model.TestLeadDto data)
         {
-            var captureForm = new Form{FormId = data.FormId, AccountId = data.AccountId} ;
+            var captureForm = new BusinessObjects.Implementations.Form{FormId = data.FormId, AccountId = data.AccountId} ;
             
             var lead = _linkedinApiService.GetTestLead(connectionReference, captureForm);
             if(lead) return Ok(captureForm);

@@ -23,7 +23,7 @@ namespace LinkedIn.BusinessObjects
         /// <summary>
         /// Starts as an empty form so callers can fill questions and mappings without a null check.
         /// </summary>
-        public Form CaptureForm { get; set; } = new Form();
+        public Implementations.Form CaptureForm { get; set; } = new Implementations.Form();
     }
 
     public class LandingPagePatch

@@ -8,6 +8,8 @@ namespace LinkedIn.BusinessObjects.Enumerators
         NONE = 0,
         ACTIVE = 1,
         PAUSED = 2,
-        CANCELED = 3
+        CANCELED = 3,
+        Added = 4,
+        Pending = 5
     }
 }

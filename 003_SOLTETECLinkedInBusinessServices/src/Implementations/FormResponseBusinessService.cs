@@ -79,7 +79,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
                 api.UpdateParemeter("adFormResponseId", formResponseId);
             }
             // Execute
-            var response = _apiManager.Execute(api);
+            var response = _apiManager.Execute(api, new Dictionary<string, object>());
             if (response.IsSuccessful)
             {
                 _refreshAccesTokenAttemptsCount = 0;
@@ -132,7 +132,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
                 api.UpdateParemeter("timeRange.start", form.SubmittedAt + 1);
             }
             // Execute
-            var response = _apiManager.Execute(api);
+            var response = _apiManager.Execute(api, new Dictionary<string, object>());
             if (response.IsSuccessful)
             {
                 _refreshAccesTokenAttemptsCount = 0;

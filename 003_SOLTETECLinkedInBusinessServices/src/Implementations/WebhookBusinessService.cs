@@ -88,7 +88,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             var bodyParameter = api.Parameters.FirstOrDefault(p => p.Name.Equals("body"));
             if (bodyParameter == null) { return false; }
             var json = JsonConvert.DeserializeObject<Webhook>(bodyParameter.Value.ToString());
-            json.Status = WebhookStatus.Active;
+            json.Status = WebhookStatus.ACTIVE;
             json.Url = url;
             // The account id is appended to whatever SponsoredEntity the template body holds, e.g.
             // a prefix string followed by the id.

@@ -1,74 +1,72 @@
-using SOLTETEC.LinkedIn.Repository.Interfaces;
-using Valribex.ApiCacheManager.Interfaces;
-using Valribex.Connectors.Manager.BusinessObjects.Enumerators;
-using Valribex.Connectors.Manager.BusinessObjects.Interfaces;
-using Newtonsoft.Json;
-using RestSharp;
-using System;
-
 namespace SOLTETEC.LinkedIn.Repository.Implementations
 {
+    using System;
+    using System.Data;
+    using global::LinkedIn.BusinessObjects.Implementations;
+    using SOLTETEC.LinkedIn.Repository.Interfaces;
+    using Valribex.Utilities.DataAccess.Core;
+    using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
+
     /// <summary>
-    /// Talks to the connector service for connection data and token refresh, and sends arbitrary
-    /// platform API calls.
+    /// Each public method opens its own DataManager on ConnectionString with the procedure name
+    /// held in the matching property, so both must be set before any call.
     /// </summary>
     public class ConnectionRepository : IConnectionRepository
     {
-        private readonly IApiCacheManager _apiCacheManager;
+        /// <value> Gets or Sets connection string </value>
+        public string ConnectionString { get; set; }
 
-        public string ConnectionRefreshAccessTokenUrl { get; set; }
-        public string ValribexConnectorApiUrl { get; set; }
-        public string ConnectionGetUrl { get; set; }
+        /// <value> Gets or Sets sp Name </value>
+        public string SpNameConnectionPost { get; set; }
 
-        public ConnectionRepository(IApiCacheManager apiCacheManager)
+        /// <value> Gets or Sets sp Name </value>
+        public string SpNameConnectionGet { get; set; }
+
+        /// <value> Gets or Sets sp Name </value>
+        public string SpNameConnectionPatch { get; set; }
+
+        public Guid Post(Connection connection)
         {
-            _apiCacheManager = apiCacheManager;
+            using (DataManager dataManager = new DataManager(this.SpNameConnectionPost, this.ConnectionString))
+            {
+                dataManager.Add("@ConnectionData", SqlDbType.NVarChar, -1, ParameterDirection.Input, JsonConvert.SerializeObject(connection));
+                dataManager.Add("@ConnectionReference", SqlDbType.UniqueIdentifier, ParameterDirection.Output);
+
+                dataManager.ExecuteNonQuery();
+                // The key the database assigns is written back onto the caller's object.
+                connection.Reference = dataManager.data<Guid>("@ConnectionReference");
+                return connection.Reference;
+            }
         }
 
-
-        public IConnection Get(Guid connectionReference)
+        public Connection Get(Guid connectionReference)
         {
-            IRestRequest request = _apiCacheManager.BuildRequest(Method.GET, null, null, DataFormat.Json);
-            request.Resource = ConnectionGetUrl;
-            request.AddUrlSegment("connectionReference", connectionReference.ToString());
+            using (DataManager dataManager = new DataManager(this.SpNameConnectionGet, this.ConnectionString))
+            {
+                dataManager.Add("@ConnectionReference", SqlDbType.UniqueIdentifier, ParameterDirection.Input, connectionReference);
+                dataManager.Add("@Response", SqlDbType.NVarChar, -1, ParameterDirection.Output);
 
-            // The request goes through the cache manager against the connector API base URL.
-            IRestResponse result = _apiCacheManager.Execute(ValribexConnectorApiUrl, request, true);
-
-
-            // Deserializes into the concrete Connection type because the interface type cannot be
-            // deserialized directly.
-            return JsonConvert.DeserializeObject<Valribex.Connectors.Manager.BusinessObjects.Implementations.Connection>(result.Content);
+                dataManager.ExecuteNonQuery();
+                var result = dataManager.data<String>("@Response");
+                if (result == null)
+                    return null;
+                return JObject.Parse(result).ToObject<Connection>();
+            }
         }
 
-        public IRestResponse ExecuteApi(IApi api)
+        /// <summary>
+        /// Replaces the stored connection of the same reference; true when one was stored.
+        /// </summary>
+        public bool Patch(Connection connection)
         {
-            Uri uriAddress = new Uri(api.Url);
-            // The client base is only scheme plus authority; path and query go into the request
-            // resource.
-            RestClient client = new RestClient(uriAddress.Scheme + "://" + uriAddress.Authority);
-            // Path and query are URL-decoded first so RestSharp does not encode already-encoded
-            // characters a second time.
-            RestRequest request = new RestRequest(System.Web.HttpUtility.UrlDecode(uriAddress.PathAndQuery), api.Method);
-            request.Parameters.AddRange(api.Parameters);
-            request.RequestFormat = RestSharp.DataFormat.Json;
-            request.AddHeader("Content-Type", "application/json");
-
-            IRestResponse response = client.Execute(request);
-            return response;
-        }
-
-        public IRestResponse RefreshToken(Guid connectionReference)
-        {
-            RestClient client = new RestClient(ValribexConnectorApiUrl);
-
-            RestRequest request = new RestRequest(ConnectionRefreshAccessTokenUrl, Method.POST);
-            // Fills the {connectionReference} segment expected in the refresh URL template.
-            request.AddParameter("connectionReference", connectionReference, ParameterType.UrlSegment);
-
-            IRestResponse response = client.Execute(request);
-
-            return response;
+            using (DataManager dataManager = new DataManager(this.SpNameConnectionPatch, this.ConnectionString))
+            {
+                dataManager.Add("@ConnectionData", SqlDbType.NVarChar, -1, ParameterDirection.Input, JsonConvert.SerializeObject(connection));
+                dataManager.Add("@ResponseStatus", SqlDbType.TinyInt, ParameterDirection.Output);
+                dataManager.ExecuteNonQuery();
+                return dataManager.data<byte>("@ResponseStatus") == 1;
+            }
         }
     }
 }

@@ -127,7 +127,7 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
         {
             return new LandingPage
             {
-                CaptureForm = JsonConvert.DeserializeObject<Form>(dataRecord.data<string>("CaptureForm")),
+                CaptureForm = JsonConvert.DeserializeObject<global::LinkedIn.BusinessObjects.Implementations.Form>(dataRecord.data<string>("CaptureForm")),
                 ClientReference = dataRecord.data<string>("ClientReference"),
                 ConfigReference = dataRecord.data<Guid>("ConfigReference"),
                 ConnectionReference = dataRecord.data<Guid>("ConnectionReference"),

@@ -17,10 +17,15 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
 
         public int LinkedInLog(IRestResponse response)
         {
+            return LinkedInLog(response.ResponseUri.ToString(), response);
+        }
+
+        public int LinkedInLog(string url, IRestResponse response)
+        {
             using (DataManager dm = new DataManager(SpNameLinkedInLog, ConnectionString))
             {
-                // ResponseUri must be set on the response; the URL is limited to 500 characters.
-                dm.Add("@Url", SqlDbType.VarChar, 500, ParameterDirection.Input, response.ResponseUri.ToString());
+                // The URL is limited to 500 characters.
+                dm.Add("@Url", SqlDbType.VarChar, 500, ParameterDirection.Input, url);
                 dm.Add("@StatusCode", SqlDbType.Int, ParameterDirection.Input, response.StatusCode);
                 dm.Add("@ID", SqlDbType.Int, ParameterDirection.Output);
 

@@ -14,6 +14,8 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
         public string ConnectionString { get; set; }
         public string SpNameWebhookAddEdit { get; set; }
         public string SpNameHasWebhook { get; set; }
+        public string SpNameWebhookStatusGet { get; set; }
+        public string SpNameWebhookStatusAddEdit { get; set; }
 
         /// <summary>
         /// The url argument is not passed on; adding a webhook only enables it.
@@ -43,7 +45,7 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
         public bool Update(int? orchestratorId, Guid connectionReference, int accountId, WebhookStatus status, string url)
         {
             // Any status other than Enabled disables the webhook.
-            return AddEdit(orchestratorId, connectionReference, accountId, status == WebhookStatus.Enabled);
+            return AddEdit(orchestratorId, connectionReference, accountId, status == WebhookStatus.ACTIVE);
         }
 
         public bool Delete(int? orchestratorId, Guid connectionReference, int accountId)
@@ -51,6 +53,30 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
             // Deleting disables the webhook rather than removing a row.
             return AddEdit(orchestratorId, connectionReference, accountId, false);
 
+        }
+
+        public WebhookStatus Get(string accountId)
+        {
+            using (DataManager dm = new DataManager(SpNameWebhookStatusGet, ConnectionString))
+            {
+                dm.Add("@AccountId", SqlDbType.VarChar, 50, ParameterDirection.Input, accountId);
+                dm.ExecuteNonQuery();
+
+                // No stored status reads as 0, NONE.
+                return dm.data<int>("@Status").ToEnum<WebhookStatus>();
+            }
+        }
+
+        public bool AddEdit(string accountId, WebhookStatus status)
+        {
+            using (DataManager dm = new DataManager(SpNameWebhookStatusAddEdit, ConnectionString))
+            {
+                dm.Add("@AccountId", SqlDbType.VarChar, 50, ParameterDirection.Input, accountId);
+                dm.Add("@Status", SqlDbType.Int, ParameterDirection.Input, status);
+                dm.ExecuteNonQuery();
+
+                return dm.ReturnValue == 1;
+            }
         }
 
         private bool AddEdit(int? orchestratorId, Guid connectionReference, int accountId, bool isEnabled)

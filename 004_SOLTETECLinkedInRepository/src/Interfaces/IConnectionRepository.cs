@@ -1,17 +1,20 @@
-using Valribex.Connectors.Manager.BusinessObjects.Interfaces;
-using RestSharp;
+using LinkedIn.BusinessObjects.Implementations;
 using System;
 
 namespace SOLTETEC.LinkedIn.Repository.Interfaces
 {
     /// <summary>
-    /// Connection data, token refresh, and raw API execution.
+    /// Connections with their configuration and client, stored as JSON.
     /// </summary>
     public interface IConnectionRepository
     {
-        IConnection Get(Guid connectionReference);
-        IRestResponse ExecuteApi(IApi api);
+        Guid Post(Connection connection);
 
-        IRestResponse RefreshToken(Guid connectionReference);
+        /// <summary>
+        /// Null when no connection has this reference.
+        /// </summary>
+        Connection Get(Guid connectionReference);
+
+        bool Patch(Connection connection);
     }
 }

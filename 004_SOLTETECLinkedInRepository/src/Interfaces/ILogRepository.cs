@@ -8,6 +8,10 @@ namespace SOLTETEC.LinkedIn.Repository.Interfaces
     public interface ILogRepository
     {
         int LinkedInLog(IRestResponse response);
+        /// <summary>
+        /// Logs like LinkedInLog(response), with the url that was called.
+        /// </summary>
+        int LinkedInLog(string url, IRestResponse response);
         void DataRecieverLog(IRestResponse response, object data, int linkedInLogId);
     }
 }

@@ -15,5 +15,10 @@ namespace SOLTETEC.LinkedIn.Repository.Interfaces
         /// A null orchestrator id lets the storage procedure apply its own default.
         /// </summary>
         bool Delete(int? orchestratorId, Guid connectionReference, int accountId);
+        /// <summary>
+        /// The stored status of the account's webhook, NONE when none is stored.
+        /// </summary>
+        WebhookStatus Get(string accountId);
+        bool AddEdit(string accountId, WebhookStatus status);
     }
 }

@@ -9,6 +9,11 @@ namespace Valribex.Connectors.Manager.BusinessObjects.Implementations
     public class Parameter : RestSharp.Parameter, IEntity
     {
         public int Id { get; set; }
+
+        /// <summary>
+        /// RestSharp 106 has no parameterless constructor; only a body parameter may start without a name.
+        /// </summary>
+        public Parameter() : base(null, null, ParameterType.RequestBody) { }
         
         /// <summary>
         /// Explicit IEntity mapping reuses the RestSharp Name, so both views share one value.
