@@ -32,7 +32,7 @@ namespace LinkedIn.Api
         public void ConfigureServices(IServiceCollection services)
         {
             services.AddMvc(options => options.EnableEndpointRouting = false).AddNewtonsoftJson();
-            services.AddApiVersioning();
+            services.AddApiVersioning(options => options.UseApiBehavior = false);
             services.AddVersionedApiExplorer(options => options.GroupNameFormat = "'v'VVV");
             services.AddAutoMapper(config => config.AddProfile(new MappingProfile(Configuration["LinkedIn:ApplicationId"])));
             services.AddApiCacheManager();
