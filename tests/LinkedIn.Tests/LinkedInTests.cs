@@ -108,6 +108,18 @@ namespace LinkedIn.Tests
         }
 
         [Fact]
+        public async Task An_account_whose_webhook_is_added_is_not_registered_again()
+        {
+            var connection = await ConnectionTests.Post(_fixture, "valid-token", "valid-refresh", "plain-service");
+            _fixture.Scalar("SELECT webhook_status_add_edit($1, $2)", "705", 4);
+
+            Assert.Equal(HttpStatusCode.OK, await PostLandingPage(connection, 705));
+
+            Assert.Null(StubLine("POST /v2/leadNotifications", "sponsoredAccount:705"));
+            Assert.Equal("4", WebhookStatus(705));
+        }
+
+        [Fact]
         public async Task A_refused_webhook_is_logged_and_its_status_not_stored()
         {
             var connection = await ConnectionTests.Post(_fixture, "refused-token", "refused-refresh", "plain-service");
