@@ -85,12 +85,9 @@ namespace Valribex.Utilities.DataAccess.Core
                 case SqlDbType.UniqueIdentifier: return NpgsqlDbType.Uuid;
                 case SqlDbType.Xml: return NpgsqlDbType.Xml;
                 case SqlDbType.Bit: return NpgsqlDbType.Boolean;
-                case SqlDbType.TinyInt:
-                case SqlDbType.SmallInt: return NpgsqlDbType.Smallint;
+                case SqlDbType.TinyInt: return NpgsqlDbType.Smallint;
                 case SqlDbType.Int: return NpgsqlDbType.Integer;
                 case SqlDbType.BigInt: return NpgsqlDbType.Bigint;
-                case SqlDbType.DateTime:
-                case SqlDbType.DateTime2: return NpgsqlDbType.Timestamp;
                 default: return NpgsqlDbType.Text;
             }
         }
