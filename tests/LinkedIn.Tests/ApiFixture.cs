@@ -26,13 +26,16 @@ namespace LinkedIn.Tests
         private readonly string _server = Environment.GetEnvironmentVariable("LINKEDIN_TEST_DB") ?? "Host=localhost;Username=linkedin;Password=linkedin";
         private readonly Microsoft.AspNetCore.Builder.WebApplication _stub;
         private readonly WebApplicationFactory<LinkedIn.Api.Program> _factory;
-        public readonly StringWriter Output = new StringWriter();
+        private readonly StringWriter _output = new StringWriter();
+        private readonly TextWriter _console;
+        /// <summary>The console's text so far, read under the lock that the writes through Console take.</summary>
+        public string Output { get { lock (_console) return _output.ToString(); } }
         public string ConnectionString => $"{_server};Database={_database}";
         public HttpClient Client { get; }
 
         public ApiFixture()
         {
-            Console.SetOut(Output);
+            Console.SetOut(_console = TextWriter.Synchronized(_output));
             Execute($"{_server};Database=postgres", $"CREATE DATABASE {_database}");
             Execute(ConnectionString, File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "schema.sql")));
             var dataFile = Path.Combine(Path.GetTempPath(), _database + ".json");
