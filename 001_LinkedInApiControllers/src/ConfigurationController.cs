@@ -121,6 +121,7 @@ public class ConfigurationController : BaseController
         var patchObjectModel = _mapper.Map<LandingPagePatchDto>(model);
 
         data.ApplyTo(patchObjectModel, ModelState);
+        if (!ValidateInput()) return ValidationResult;
 
         _mapper.Map(patchObjectModel, model);
 

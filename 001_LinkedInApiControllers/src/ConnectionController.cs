@@ -70,6 +70,7 @@ namespace LinkedIn.Api.Controllers
 
             var dtoModel = _mapper.Map<ConnectionDto>(model);
             data.ApplyTo(dtoModel, ModelState);
+            if (!ValidateInput()) return ValidationResult;
 
             _mapper.Map(dtoModel, model);
             var result = _connectionRepository.Patch(model);

@@ -61,8 +61,8 @@ namespace LinkedIn.BusinessObjects
                     answerText = MultipleChoiceAnswer(answer);
                 }
 
-                // The question's display name, not its id, is the key the rules match on.
-                string questionName = answer.SelectToken("question~").Value<string>("name");
+                // The question's text, not its id, is the key the rules match on.
+                string questionName = answer.SelectToken("question~").Value<string>("question");
                 Answers.Add(new Entity { Name = questionName.TransformKey(questionRules), Value = answerText });
             }
 

@@ -94,12 +94,12 @@ namespace LinkedIn.BusinessObjects
 
         private void ReplaceValue(List<Entity> list, string listItemName, List<Entity> data, string dataItemName)
         {
-            // A newly created entity is never added to the list, so an item absent from the
-            // template is not added and the data value is dropped.
+            // An item absent from the template is added to the list, so the data value is kept.
             Entity orchId = list.FirstOrDefault(s => s.Name.Equals(listItemName, StringComparison.InvariantCultureIgnoreCase));
             if (orchId == null)
             {
                 orchId = new Entity { Name = listItemName };
+                list.Add(orchId);
             }
             orchId.Value = data.FirstOrDefault(f => f.Name.Equals(dataItemName, StringComparison.InvariantCultureIgnoreCase))?.Value ?? orchId.Value;
         }

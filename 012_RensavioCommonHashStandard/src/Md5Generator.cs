@@ -14,7 +14,7 @@ namespace Rensavio.Common.Hash.Standard
 
             using (var md5 = MD5.Create())
             {
-                var data = md5.ComputeHash(Encoding.ASCII.GetBytes(saltedTextToHash));
+                var data = md5.ComputeHash(Encoding.UTF8.GetBytes(saltedTextToHash));
 
                 // Create a new Stringbuilder to collect the bytes
                 // and create a string.

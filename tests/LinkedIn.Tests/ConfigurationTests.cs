@@ -78,8 +78,11 @@ namespace LinkedIn.Tests
 
             var response = await _fixture.Client.PatchAsync($"v1.0/api/Configuration/{reference}/LandingPage",
                 ApiFixture.Json(new[] { new { op = "replace", path = "/Status", value = "Paused" } }, "application/json-patch+json"));
+            var failed = await _fixture.Client.PatchAsync($"v1.0/api/Configuration/{reference}/LandingPage",
+                ApiFixture.Json(new[] { new { op = "replace", path = "/Status", value = "Active" }, new { op = "replace", path = "/Missing", value = "x" } }, "application/json-patch+json"));
 
             Assert.Equal(HttpStatusCode.NoContent, response.StatusCode);
+            Assert.Equal(HttpStatusCode.UnprocessableEntity, failed.StatusCode);
             Assert.Equal("Paused", (await Get(reference)).Value<string>("status"));
         }
 

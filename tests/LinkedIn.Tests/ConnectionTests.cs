@@ -46,8 +46,11 @@ namespace LinkedIn.Tests
 
             var response = await _fixture.Client.PatchAsync($"v1.0/api/Connection/{reference}",
                 ApiFixture.Json(new[] { new { op = "replace", path = "/Client/ServiceReference", value = "other-service" } }, "application/json-patch+json"));
+            var failed = await _fixture.Client.PatchAsync($"v1.0/api/Connection/{reference}",
+                ApiFixture.Json(new[] { new { op = "replace", path = "/Client/ServiceReference", value = "lost-service" }, new { op = "replace", path = "/Missing", value = "x" } }, "application/json-patch+json"));
 
             Assert.Equal(HttpStatusCode.NoContent, response.StatusCode);
+            Assert.Equal(HttpStatusCode.UnprocessableEntity, failed.StatusCode);
             Assert.Equal("other-service", Stored(reference).SelectToken("Client.ServiceReference").Value<string>());
         }
 

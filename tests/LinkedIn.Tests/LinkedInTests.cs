@@ -35,6 +35,8 @@ namespace LinkedIn.Tests
 
             var response = await _fixture.Client.PostAsync($"v1.0/api/Connection/{connection}/TestLead", ApiFixture.Json(new { FormId = 8001, AccountId = 601 }));
             var old = await _fixture.Client.PostAsync($"v1.0/api/Connection/{connection}/TestLead", ApiFixture.Json(new { FormId = 8002, AccountId = 601 }));
+            var expired = await ConnectionTests.Post(_fixture, "expired-token", "valid-refresh", "plain-service");
+            var oldAfterRefresh = await _fixture.Client.PostAsync($"v1.0/api/Connection/{expired}/TestLead", ApiFixture.Json(new { FormId = 8002, AccountId = 601 }));
 
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
             var form = JObject.Parse(await response.Content.ReadAsStringAsync());
@@ -46,6 +48,7 @@ namespace LinkedIn.Tests
             Assert.Equal(31, Assert.Single(form["consents"]).Value<int>("consentId"));
             Assert.Equal("Source", Assert.Single(form["hiddenFields"]).Value<string>("name"));
             Assert.Equal(HttpStatusCode.NoContent, old.StatusCode);
+            Assert.Equal(HttpStatusCode.NoContent, oldAfterRefresh.StatusCode);
         }
 
         [Fact]
@@ -73,6 +76,17 @@ namespace LinkedIn.Tests
             Assert.NotEqual("expired-token", stored);
             Assert.NotNull(StubLine("POST /connector/plain-service/token 200", "valid-refresh"));
             Assert.Equal("2", _fixture.Scalar("SELECT count(*) FROM linkedin_log WHERE url LIKE $1 AND status_code = 401", "%adAccounts%"));
+        }
+
+        [Fact]
+        public async Task A_refused_refresh_answers_no_content()
+        {
+            var connection = await ConnectionTests.Post(_fixture, "expired-token", "refused-refresh", "plain-service");
+
+            var accounts = await _fixture.Client.GetAsync($"v1.0/api/Connection/{connection}/Account");
+
+            Assert.Equal(HttpStatusCode.NoContent, accounts.StatusCode);
+            Assert.NotNull(StubLine("POST /connector/plain-service/token 401", "refused-refresh"));
         }
 
         [Fact]
@@ -117,6 +131,21 @@ namespace LinkedIn.Tests
 
             Assert.Null(StubLine("POST /v2/leadNotifications", "sponsoredAccount:705"));
             Assert.Equal("4", WebhookStatus(705));
+        }
+
+        [Fact]
+        public async Task A_webhook_of_an_unknown_connection_is_not_registered_with_the_set_token()
+        {
+            using var client = _fixture.Factory(("WebhookApiService:AccessToken", "valid-token")).CreateClient();
+
+            var response = await client.PostAsync("v1.0/api/Configuration/LandingPage", ApiFixture.Json(new
+            {
+                ConnectionReference = Guid.NewGuid(), ClientReference = "webhook-706", Status = "Active", CaptureForm = new { FormId = 9706, AccountId = 706 }
+            }));
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Null(StubLine("POST /v2/leadNotifications", "sponsoredAccount:706"));
+            Assert.Null(WebhookStatus(706));
         }
 
         [Fact]

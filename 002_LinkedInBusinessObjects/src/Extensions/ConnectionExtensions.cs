@@ -12,11 +12,11 @@ namespace LinkedIn.BusinessObjects.Extensions
             // Null when the service or action is absent; action names match ignoring case.
             IApi api = connection.Service?.Actions.FirstOrDefault(a => a.Name.Equals(name, StringComparison.InvariantCultureIgnoreCase))?.Api;
 
-            // The bearer header is set only when the configuration holds access_token; a null api
-            // with a token present makes the update throw.
+            // The bearer header is set only when the configuration holds access_token and the
+            // action is found.
             if (connection.Configuration.TryGetValue("access_token", out object token))
             {
-                api.UpdateParemeter("authorization", $"Bearer {token}");
+                api?.UpdateParemeter("authorization", $"Bearer {token}");
             }
 
             return api;

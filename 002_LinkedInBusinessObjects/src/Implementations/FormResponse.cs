@@ -172,9 +172,9 @@ namespace LinkedIn.BusinessObjects.Implementations
                     ansValue = MultipleChoiceAnswer(answer);
                 }
 
-                // Uses the question's "name" here, where BuildData uses the id taken from the
-                // question URN.
-                string quest = answer.SelectToken("question~").Value<string>("name");
+                // Uses the question's text, which DataMap stores as the question's Name and so
+                // keys the rules, where BuildData uses the id taken from the question URN.
+                string quest = answer.SelectToken("question~").Value<string>("question");
                 Answers.Add(new Entity { Name = quest.TransformKey(questionRules), Value = ansValue });
             }
 

@@ -49,11 +49,9 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
                 var isSuccessful = false;
                 {
                     // Only the first element is mapped; an empty or missing "elements" array
-                    // yields false unless the call itself succeeded with the cache refreshed.
+                    // yields false.
                     var testLead = ParseRestResponse(apiUrl, connection, out isSuccessful)?.SelectToken("elements")?.Value<JArray>()?.First?.Value<JObject>();
-                    // isSuccessful here is the cache-refresh flag from ParseRestResponse, not
-                    // request success.
-                    if (testLead == null) return isSuccessful;
+                    if (testLead == null) return false;
                     formData.DataMap(testLead);
                     return true;
                 }
@@ -150,8 +148,9 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
                     if (apiRestResponse.StatusCode == HttpStatusCode.Unauthorized)
                     {
                         // Second retry asks the token endpoint for a new token; if that returns
-                        // null, the following line throws.
+                        // null, the call has failed.
                         connection = _linkedinTokenService.GetAccessTokenFromLinkedinApi(connection, RefreshTokenUrl, true);
+                        if (connection == null) return null;
                         apiRestResponse = GetApiRestResponse(apiUrl, connection.AccessToken);
                     }
                 }

@@ -38,8 +38,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             _restService = restService;
         }
         /// <summary>
-        /// A null response posts nothing; a null target still reaches target.ConfigReference when
-        /// logging and throws.
+        /// A null response posts nothing; a null target is logged without a config reference.
         /// </summary>
         public void Process(FormResponse formResponse, FormTarget target, int linkedInLogId, Config config)
         {
@@ -49,7 +48,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
 
             var data = new {Input = dataToPost};
             var restResponse = PostToOrchestratorDataReceiver(data);
-            _logRepository.DataRecieverLog(restResponse, dataToPost, linkedInLogId, target.ConfigReference);
+            _logRepository.DataRecieverLog(restResponse, dataToPost, linkedInLogId, target?.ConfigReference);
         }
 
         private List<string> GetIgnoreFields()

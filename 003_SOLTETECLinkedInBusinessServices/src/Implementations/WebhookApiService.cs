@@ -144,9 +144,8 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             // otherwise is it taken from the cached or stored connection.
             var accessTokenWithConnectionReference = GetConnection(connectionReference, out serviceReference);
             // Both a blank token and a missing service reference stop the call here; GetConnection
-            // turns a missing service reference into an empty string, so an empty reference passes
-            // this check.
-            if (string.IsNullOrWhiteSpace(accessTokenWithConnectionReference) || serviceReference == null)
+            // turns a missing service reference into an empty string.
+            if (string.IsNullOrWhiteSpace(accessTokenWithConnectionReference) || string.IsNullOrEmpty(serviceReference))
             {
                 return new RestResponse()
                 {

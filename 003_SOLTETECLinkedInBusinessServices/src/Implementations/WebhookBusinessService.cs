@@ -73,6 +73,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
 
         private bool Add(int? orchestratorId, IConnection connection, int accountId, string url, IApi api = null)
         {
+            var retry = api != null;
             if (string.IsNullOrWhiteSpace(url))
             {
                 url = DefaultWebhookUrl;
@@ -80,7 +81,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             if (api == null)
             {
                 // On a retry the api is reused, so its body has already been rewritten with the
-                // previous values.
+                // previous values and the account id is not appended again.
                 api = connection.GetApi("WebhookCreate", true);
             }
 
@@ -92,7 +93,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             json.Url = url;
             // The account id is appended to whatever SponsoredEntity the template body holds, e.g.
             // a prefix string followed by the id.
-            json.Key.SponsoredEntity += accountId;
+            if (!retry) json.Key.SponsoredEntity += accountId;
             bodyParameter.Value = JsonConvert.SerializeObject(json);
             // Execute
             var response = _connectionBusinessService.ExecuteApi(api);

@@ -26,9 +26,9 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
                 // An empty or whitespace-only id list is sent as null rather than as an empty
                 // string, so the procedure sees no filter at all.
                 dm.Add("@OrchestratorIDs", SqlDbType.VarChar, 500, ParameterDirection.Input, string.IsNullOrWhiteSpace(orchestratorIDs) ? null : orchestratorIDs);
-                // Unlike the other repositories, the result code here is what ExecuteNonQuery
-                // returns, not the procedure's return value.
-                int result = dm.ExecuteNonQuery();
+                // As in the other repositories, the result code is the procedure's return value.
+                dm.ExecuteNonQuery();
+                int result = dm.ReturnValue;
                 string response = dm.data<string>("@Response");
 
                 configs = ProcessDatabaseResponseList(result, response);
@@ -50,7 +50,8 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
                 // Same null-for-blank rule as the unfiltered overload; the id list is capped at
                 // 500 characters by the parameter size.
                 dm.Add("@OrchestratorIDs", SqlDbType.VarChar, 500, ParameterDirection.Input, string.IsNullOrWhiteSpace(orchestratorIDs) ? null : orchestratorIDs);
-                int result = dm.ExecuteNonQuery();
+                dm.ExecuteNonQuery();
+                int result = dm.ReturnValue;
                 string response = dm.data<string>("@Response");
 
                 configs = ProcessDatabaseResponseList(result, response);

@@ -133,7 +133,7 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
                 ConnectionReference = dataRecord.data<Guid>("ConnectionReference"),
                 LeadTestStatus = dataRecord.data<bool>("LeadTestStatus"),
                 Status = dataRecord.data<int>("Status").ToEnum<global::LinkedIn.BusinessObjects.Enumerators.ConfigStatus>(),
-                TargetReference = dataRecord.data<string>("ClientReference")
+                TargetReference = dataRecord.data<string>("TargetReference")
             };
         }
     }

@@ -17,7 +17,7 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
 
         public int LinkedInLog(IRestResponse response)
         {
-            return LinkedInLog(response.ResponseUri.ToString(), response);
+            return LinkedInLog(response.ResponseUri?.ToString(), response);
         }
 
         public int LinkedInLog(string url, IRestResponse response)
@@ -47,7 +47,7 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
         {
             using (DataManager dm = new DataManager(SpNameDataRecieverLog, ConnectionString))
             {
-                dm.Add("@Url", SqlDbType.VarChar, 500, ParameterDirection.Input, response.ResponseUri.ToString());
+                dm.Add("@Url", SqlDbType.VarChar, 500, ParameterDirection.Input, response.ResponseUri?.ToString());
                 // The posted data is logged in full as JSON, with no size limit.
                 dm.Add("@Data", SqlDbType.NVarChar, -1, ParameterDirection.Input, JsonConvert.SerializeObject(data));
                 dm.Add("@StatusCode", SqlDbType.Int, ParameterDirection.Input, response.StatusCode);

@@ -51,10 +51,10 @@ namespace Valribex.Api.Framework.Attributes
 
         public async Task OnResourceExecutionAsync(ResourceExecutingContext context, ResourceExecutionDelegate next)
         {
-            // The option is stored after the action has run, because the cache key is generated on
-            // the response path, after this point.
-            await next();
+            // The option is stored before the action runs, so every cache key of the request,
+            // before and after the action, is generated with it.
             context.HttpContext.Items[HttpContextExtensions.ContextItemsCahceKeyModelOption] = _cahceKeyModelOption.Value;
+            await next();
         }
     }
 }

@@ -41,9 +41,9 @@ namespace Valribex.Api.Framework.Extensions
                     {
                         if (configurations.GetSection("Caching:ValidationModelOptions").Exists())
                         {
-                            // Vary is replaced by an empty list, so with this section keys vary by
-                            // no request headers unless the store key context says to vary by all.
-                            validationModelOptions.Vary = new List<string>();
+                            // Vary is replaced by Accept alone, so with this section keys vary by
+                            // the Accept header that asks for links, and by no other header.
+                            validationModelOptions.Vary = new List<string> { "Accept" };
 
                             validationModelOptions.MustRevalidate = configurations.GetValue<bool>("Caching:ValidationModelOptions:MustRevalidate");
                         }

@@ -75,8 +75,9 @@ namespace Valribex.ApiCacheManager.Implementations
                 var cacheControlHeader = GetCacheControlHeader(result.Headers);
 
                 // An expired entry is revalidated only under must-revalidate; otherwise the stale
-                // content is still returned.
-                if (DateTime.Now > Convert.ToDateTime(expires))
+                // content is still returned. An Expires that is not a date, such as "0", means
+                // already expired.
+                if (!DateTime.TryParse(expires.ToString(), out DateTime expiresAt) || DateTime.Now > expiresAt)
                 {
                     if (cacheControlHeader.MustRevalidate)
                     {
@@ -155,8 +156,8 @@ namespace Valribex.ApiCacheManager.Implementations
         }
 
         /// <summary>
-        /// The key covers only the URL with its segments filled in; query, body and method are not
-        /// part of it.
+        /// The key covers the method, the URL with its segments filled in, the resource and every
+        /// parameter but the headers, such as the query and the body.
         /// </summary>
         private static string GetCacheKey(string url, IRestRequest request)
         {
@@ -180,7 +181,8 @@ namespace Valribex.ApiCacheManager.Implementations
                 }
             }
 
-            return Md5Generator.GenerateMd5Hash(url, "");
+            var parameters = request.Parameters.Where(p => p.Type != ParameterType.HttpHeader).Select(p => $"{p.Type}:{p.Name}={p.Value}");
+            return Md5Generator.GenerateMd5Hash($"{request.Method} {url} {request.Resource} {string.Join("&", parameters)}", "");
         }
     }
 }

@@ -14,8 +14,8 @@ namespace Valribex.Connectors.Manager.ApiManager.Implementations
     {
         public IRestResponse Execute(IApi api, IDictionary<string, object> aditionalParameters)
         {
-            // Only scheme and host of this address feed the client; path and query become the
-            // request resource, so a port or user info in it is not passed on.
+            // Only scheme, host and port of this address feed the client; path and query become
+            // the request resource, so user info in it is not passed on.
             Uri uri = new Uri(api.Url);
             IRestClient client = BuildClient(uri, aditionalParameters);
             IRestRequest request = BuildRequest(api, uri, aditionalParameters);
@@ -100,16 +100,16 @@ namespace Valribex.Connectors.Manager.ApiManager.Implementations
 
         private IRestClient BuildClient(Uri uri, IDictionary<string, object> aditionalParameters)
         {
-            return new RestClient(BuildUrl(uri.Scheme + "://" + uri.Host, aditionalParameters));
+            return new RestClient(BuildUrl(uri.Scheme + "://" + uri.Authority, aditionalParameters));
         }
 
         private IRestRequest BuildRequest(IApi api, Uri uri, IDictionary<string, object> aditionalParameters)
         {
             IRestRequest request = new RestRequest(api.Method);
 
-            // Decoded so that braces escaped by Uri come back as "{name}" for segment
-            // substitution.
-            request.Resource = HttpUtility.UrlDecode(uri.PathAndQuery);
+            // Only the braces escaped by Uri are decoded, so they come back as "{name}" for segment
+            // substitution while other escaped characters in the query stay escaped.
+            request.Resource = uri.PathAndQuery.Replace("%7B", "{").Replace("%7D", "}");
 
             foreach (Valribex.Connectors.Manager.BusinessObjects.Implementations.Parameter item in api.Parameters)
             {
