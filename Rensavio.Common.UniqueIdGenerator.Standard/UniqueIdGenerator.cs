@@ -80,8 +80,7 @@ namespace Rensavio.Common.UniqueIdGenerator.Standard
 
             // This removes the trailing separator that every token adds, along with any spaces or
             // underscores at the ends of literal text.
-            newIdString = newIdString.Trim(' ', '_');
-            return newIdString;
+            return newIdString.Trim(' ', '_');
         }
     }
 }

@@ -52,7 +52,7 @@ namespace Valribex.Api.Framework
                         logger.Error(exceptionHandlerFeature.Error, exceptionHandlerFeature.Error.Message);
                     }
 
-                    context.Response.StatusCode = 500;
+                    context.Response.StatusCode = StatusCodes.Status500InternalServerError;
                     await context.Response.WriteAsync("An unexpected fault happened. Try again later.");
                 });
             });

@@ -124,8 +124,7 @@ namespace LinkedIn.Api.Controllers
         {
             var captureForm = new BusinessObjects.Implementations.Form{FormId = data.FormId, AccountId = data.AccountId} ;
             
-            var lead = _linkedinApiService.GetTestLead(connectionReference, captureForm);
-            if(lead) return Ok(captureForm);
+            if(_linkedinApiService.GetTestLead(connectionReference, captureForm)) return Ok(captureForm);
         
             return NoContent();
         }

@@ -35,8 +35,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Common
 
             // Execute does not throw on HTTP errors; callers must check IsSuccessful and
             // StatusCode themselves.
-            var response = client.Execute(request, Method.GET);
-            return response;
+            return client.Execute(request, Method.GET);
         }
 
         /// <summary>

@@ -21,10 +21,8 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Common
             // throws.
             using (var r = new StreamReader(Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, filePath)))
             {
-                var json = r.ReadToEnd();
                 // Empty file content deserialises to default(T).
-                var items = JsonConvert.DeserializeObject<T>(json);
-                return items;
+                return JsonConvert.DeserializeObject<T>(r.ReadToEnd());
             }
         }
     }

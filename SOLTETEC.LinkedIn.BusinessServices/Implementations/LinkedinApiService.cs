@@ -39,22 +39,16 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
         {
             try
             {
-                var until = DateTime.UtcNow;
-                until = until.AddDays(-2);
                 // TotalSeconds is a double, so the URL may carry a fractional part.
-                var timeSpan = (until - new DateTime(1970, 1, 1));
-                var seconds = timeSpan.TotalSeconds;
+                var seconds = (DateTime.UtcNow.AddDays(-2) - DateTime.UnixEpoch).TotalSeconds;
                 var apiUrl = string.Format(TestLeadUrl, formData.AccountId, formData.FormId, seconds);
                 var connection = _linkedinTokenService.GetAccessTokenFromCacheOrDb(connectionReference);
-                var isSuccessful = false;
-                {
-                    // Only the first element is mapped; an empty or missing "elements" array
-                    // yields false.
-                    var testLead = ParseRestResponse(apiUrl, connection, out isSuccessful)?.SelectToken("elements")?.Value<JArray>()?.First?.Value<JObject>();
-                    if (testLead == null) return false;
-                    formData.DataMap(testLead);
-                    return true;
-                }
+                // Only the first element is mapped; an empty or missing "elements" array
+                // yields false.
+                var testLead = ParseRestResponse(apiUrl, connection, out _)?.SelectToken("elements")?.Value<JArray>()?.First?.Value<JObject>();
+                if (testLead == null) return false;
+                formData.DataMap(testLead);
+                return true;
             }
             catch (Exception exception)
             {
@@ -68,7 +62,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             try
             {
                 var connection = _linkedinTokenService.GetAccessTokenFromCacheOrDb(connectionReference);
-                return ParseRestResponse(AccountListUrl, connection, out var isSuccessful);
+                return ParseRestResponse(AccountListUrl, connection, out _);
             }
             catch(Exception exception)
             {
@@ -82,7 +76,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             {
                 var newFormListUrl = string.Format(FormListUrl, accountId);
                 var connection =  _linkedinTokenService.GetAccessTokenFromCacheOrDb(connectionReference);
-                return ParseRestResponse(newFormListUrl, connection, out var isSuccessful);
+                return ParseRestResponse(newFormListUrl, connection, out _);
             }
             catch (Exception exception)
             {
@@ -110,8 +104,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             // array.
             if (jFormOjbect == null) return null;
             var elementArray = jFormOjbect?.SelectToken("elements")?.Value<JArray>();
-            var listOfForms = elementArray == null ? null : elementArray.ToObject<List<JObject>>();
-            return listOfForms;
+            return elementArray == null ? null : elementArray.ToObject<List<JObject>>();
         }
         public List<JObject> GetApiFormResponse(Config config, string apiUrl, out bool updateCache)
         {
@@ -121,8 +114,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             var jFormOjbect = ParseRestResponse(formListUrl, config.Connection, out updateCache);
             if (jFormOjbect == null) return null;
             var elementArray = jFormOjbect?.SelectToken("elements")?.Value<JArray>();
-            var listOfForms = elementArray == null ? null : elementArray.ToObject<List<JObject>>();
-            return listOfForms;
+            return elementArray == null ? null : elementArray.ToObject<List<JObject>>();
         }
 
         /// <summary>

@@ -138,14 +138,12 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
                 };
             }
 
-            string serviceReference, accessToken;
-            var connectionReference = webhookRequest.ConnectionReference;
             // The token comes from the AccessToken property when it is set and not blank; only
             // otherwise is it taken from the cached or stored connection.
-            var accessTokenWithConnectionReference = GetConnection(connectionReference, out serviceReference);
+            var accessToken = GetConnection(webhookRequest.ConnectionReference, out var serviceReference);
             // Both a blank token and a missing service reference stop the call here; GetConnection
             // turns a missing service reference into an empty string.
-            if (string.IsNullOrWhiteSpace(accessTokenWithConnectionReference) || string.IsNullOrEmpty(serviceReference))
+            if (string.IsNullOrWhiteSpace(accessToken) || string.IsNullOrEmpty(serviceReference))
             {
                 return new RestResponse()
                 {
@@ -171,7 +169,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             // and the URL decided above.
             var requestBody = PreparePostObject(accountId, webhookRequest);
 
-            var response = _restService.CallApiWithAuth(WebHookPostUrl, accessTokenWithConnectionReference, requestBody);
+            var response = _restService.CallApiWithAuth(WebHookPostUrl, accessToken, requestBody);
 
             // Only 201 Created counts as registered; any other success code is logged and returned
             // without touching the connector or the stored status.
@@ -199,18 +197,16 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
         /// <returns></returns>
         public IRestResponse Put(string accountId, WebhookRequest webhookRequest)
         {
-            string serviceReference, accessToken;
-            var connectionReference = webhookRequest.ConnectionReference;
             // Unlike Post, no check on the token or service reference is made here; a blank token
             // just sends the request without an authorization header.
-            var accessTokenWithConnectionReference = GetConnection(connectionReference, out serviceReference);
+            var accessToken = GetConnection(webhookRequest.ConnectionReference, out _);
 
             var requestBody = PreparePutObject(webhookRequest);
             // WebHookPutAndDeleteUrl is a format string with the account as {0} and the
             // application as {1}, for example "accounts/{0}/apps/{1}" with 123 and 77 gives
             // "accounts/123/apps/77".
             var endPoint = string.Format(WebHookPutAndDeleteUrl, accountId, webhookRequest.ApplicationId);
-            var response = _restService.CallApiWithAuth(endPoint, accessTokenWithConnectionReference, requestBody);
+            var response = _restService.CallApiWithAuth(endPoint, accessToken, requestBody);
 
             // The stored status is only updated when the call succeeded and the code is neither
             // 404 nor 400.
@@ -235,15 +231,13 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
         /// <returns></returns>
         public IRestResponse Delete(string accountId, WebhookRequest webhookRequest)
         {
-            string serviceReference, accessToken;
-            var connectionReference = webhookRequest.ConnectionReference;
             // The service reference is still read here because the connector client is
             // unregistered after a successful delete.
-            var accessTokenWithConnectionReference = GetConnection(connectionReference, out serviceReference);
+            var accessToken = GetConnection(webhookRequest.ConnectionReference, out var serviceReference);
             var endPoint = string.Format(WebHookPutAndDeleteUrl, accountId, webhookRequest.ApplicationId);
             // No body is sent; a null body is skipped by CallApiWithAuth, so only the bearer
             // header goes out.
-            var response = _restService.CallApiWithAuth<JObject>(endPoint, accessTokenWithConnectionReference, null, Method.DELETE);
+            var response = _restService.CallApiWithAuth<JObject>(endPoint, accessToken, null, Method.DELETE);
 
 
             if (response.IsSuccessful)
@@ -277,11 +271,10 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
         /// <returns></returns>
         public IRestResponse Get(string applicationId, string accountId, System.Guid connectionReference)
         {
-            string serviceReference, accessToken;
-            // The service reference is fetched but not used; only the token matters for this read.
-            var accessTokenWithConnectionReference = GetConnection(connectionReference, out serviceReference);
+            // Only the token matters for this read; the service reference is not used.
+            var accessToken = GetConnection(connectionReference, out _);
             var endPoint = string.Format(WebHookPutAndDeleteUrl, accountId, applicationId);
-            return _restService.CallGetApi(endPoint, accessTokenWithConnectionReference);
+            return _restService.CallGetApi(endPoint, accessToken);
 
         }
 
@@ -297,7 +290,7 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
         private JObject PreparePostObject(string accountId, WebhookRequest webhookRequest)
         {
             // Status is sent as the enum name text, not its number, since ToString is used.
-            var bodyObject = JObject.FromObject(new
+            return JObject.FromObject(new
             {
                 key = JObject.FromObject(new
                 {
@@ -307,7 +300,6 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
                 status = webhookRequest.Status.ToString(),
                 url = webhookRequest.Url
             });
-            return bodyObject;
         }
 
         /// <summary>
@@ -321,19 +313,17 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             // other status patches only the status field, never both.
             if (webhookRequest.Status == WebhookStatus.Pending)
             {
-                var bodyObject = JObject.FromObject(new
+                return JObject.FromObject(new
                 {
                     patch = new JObject(new JProperty("$set", new JObject(new JProperty("url", webhookRequest.Url ?? string.Empty))))
                 });
-                return bodyObject;
             }
             else
             {
-                var bodyObject = JObject.FromObject(new
+                return JObject.FromObject(new
                 {
                     patch = new JObject(new JProperty("$set", new JObject(new JProperty("status", webhookRequest.Status.ToString()))))
                 });
-                return bodyObject;
             }
         }
 
@@ -351,13 +341,13 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
             // Null connection or client both collapse to an empty string rather than null.
             serviceReference = connection?.Client?.ServiceReference ?? string.Empty;
 
-            var accessTokenWithConnectionReference = this.AccessToken;
+            var accessToken = this.AccessToken;
             if (string.IsNullOrWhiteSpace(this.AccessToken))
             {
-                accessTokenWithConnectionReference = connection?.AccessToken;
+                accessToken = connection?.AccessToken;
             }
 
-            return accessTokenWithConnectionReference;
+            return accessToken;
         }
 
         /// <summary>

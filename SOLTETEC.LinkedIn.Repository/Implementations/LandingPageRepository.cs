@@ -102,8 +102,7 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
                 dataManager.Add("@Response", SqlDbType.NVarChar, -1, ParameterDirection.Output);
 
                 dataManager.ExecuteNonQuery();
-                var result = dataManager.data<String>("@Response");
-                return result;
+                return dataManager.data<String>("@Response");
             }
         }
 
@@ -118,8 +117,7 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
                 dataManager.Add("@LeadPageData", SqlDbType.VarChar, -1, ParameterDirection.Input, JsonConvert.SerializeObject(data));
                 dataManager.Add("@ResponseStatus", SqlDbType.TinyInt, ParameterDirection.Output);
                 dataManager.ExecuteNonQuery();
-                var response = dataManager.data<byte>("@ResponseStatus");
-                return response;
+                return dataManager.data<byte>("@ResponseStatus");
             }
         }
 

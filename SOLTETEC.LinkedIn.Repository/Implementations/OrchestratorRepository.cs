@@ -23,9 +23,7 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
             request.RequestFormat = RestSharp.DataFormat.Json;
             request.AddJsonBody(data);
 
-            IRestResponse response = client.Execute(request);
-
-            return response;
+            return client.Execute(request);
         }
     }
 }

@@ -35,9 +35,7 @@ namespace SOLTETEC.LinkedIn.Repository.Implementations
                 dm.Add("@Response", SqlDbType.Bit, ParameterDirection.Output);
                 dm.ExecuteNonQuery();
 
-                bool response = dm.data<bool>("@Response");
-                
-                return response;
+                return dm.data<bool>("@Response");
             }
             
         }
