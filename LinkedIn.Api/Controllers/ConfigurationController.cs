@@ -57,7 +57,7 @@ public class ConfigurationController : BaseController
     /// <param name="targetReference">A Target Reference can be inform as a parameter when needed.</param>
     /// <returns>List of Configurations.</returns>
     [HttpGet("{clientReference}", Name = "ConfigurationList")]
-    public IActionResult Get([FromRoute][System.ComponentModel.DataAnnotations.Required]string clientReference,
+    public IActionResult Get([FromRoute][Required]string clientReference,
      [FromQuery] string targetReference)
     {
         if (!ValidateInput()) return ValidationResult;
@@ -66,9 +66,9 @@ public class ConfigurationController : BaseController
 
         if (configurations == null) return NotFound();
 
-        var _models = JsonConvert.DeserializeObject<List<LandingPageGetDto>>(configurations);
+        var models = JsonConvert.DeserializeObject<List<LandingPageGetDto>>(configurations);
 
-        return Ok(_models);
+        return Ok(models);
     }
     /// <summary>
     /// Insert a new configuration.  

@@ -42,12 +42,12 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
                 // The mapping JSON must be an object of objects of strings; any other shape makes
                 // the deserializer throw out of Format.
                 var mappyfields = JsonConvert.DeserializeObject<Dictionary<string, Dictionary<string, string>>>(ConfigFieldMapping);
-                var formResponse1 = new FormResponse { Id = appFormId };
-                formResponse1.GetObjectFromJson(leadResponse, mappyfields);
+                var formResponse = new FormResponse { Id = appFormId };
+                formResponse.GetObjectFromJson(leadResponse, mappyfields);
                 // An empty target means its client and target references are unset, so the
                 // orchestrator falls back to its configured JobKey and OrchestratorId, unless
                 // FormTarget fills them itself.
-                _orchestratorBusinessService.Process(formResponse1, new FormTarget(), linkedInLogId, config);
+                _orchestratorBusinessService.Process(formResponse, new FormTarget(), linkedInLogId, config);
             }
         }
         

@@ -117,14 +117,14 @@ namespace SOLTETEC.LinkedIn.BusinessServices.Implementations
 
         private Webhook Get(int? orchestratorId, IConnection connection, int accountId, IApi api = null)
         {
-            bool _orchestratorHasWebhook = false;
+            bool orchestratorHasWebhook = false;
             if (orchestratorId.HasValue)
             {
-                _orchestratorHasWebhook = HasWebhook(orchestratorId.Value, connection.Reference, accountId);
+                orchestratorHasWebhook = HasWebhook(orchestratorId.Value, connection.Reference, accountId);
             }
             // With an orchestrator id, the remote state is only read when the repository already
             // records a webhook for it; otherwise null is returned without any call.
-            if (!orchestratorId.HasValue || (orchestratorId.HasValue && _orchestratorHasWebhook)) // If we are requesting the current state OR State alreday known to be set for this orchestrator.
+            if (!orchestratorId.HasValue || (orchestratorId.HasValue && orchestratorHasWebhook)) // If we are requesting the current state OR State alreday known to be set for this orchestrator.
             {
                 if (api == null)
                 {

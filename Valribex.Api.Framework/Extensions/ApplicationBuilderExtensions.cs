@@ -34,8 +34,8 @@ namespace Valribex.Api.Framework.Extensions
                     }
                     else
                     {
-                        var di = new DirectoryInfo(env.ContentRootPath).Name;
-                        c.SwaggerEndpoint($"/{di}/swagger/{description.GroupName}/swagger.json", description.GroupName.ToUpperInvariant());
+                        var contentRootName = new DirectoryInfo(env.ContentRootPath).Name;
+                        c.SwaggerEndpoint($"/{contentRootName}/swagger/{description.GroupName}/swagger.json", description.GroupName.ToUpperInvariant());
                     }
                 }
             });
